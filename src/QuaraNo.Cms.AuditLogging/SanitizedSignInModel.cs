@@ -1,0 +1,16 @@
+namespace QuaraNo.Cms.AuditLogging
+{
+    public class SanitizedSignInModel : SignInModel
+    {
+        public override string Password
+        {
+            get
+            {
+                return "***REMOVED***";
+            }
+            set
+            {
+            }
+        }
+    }
+}
