@@ -1,14 +1,10 @@
 using System;
 using System.Threading.Tasks;
-using System.Properties;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Extensions;
 using Microsoft.Extensions.DependencyInjection;
 using QuaraNo.Common;
-using QuaraNo.Cms.Debug;
 using Microsoft.Extensions.Logging;
-using QuaraNo.Cms.Authentication;
-using QuaraNo.Cms.Exceptions;
 using QuaraNo.Common.MessageBroker;
 
 namespace QuaraNo.Cms.AuditLogging

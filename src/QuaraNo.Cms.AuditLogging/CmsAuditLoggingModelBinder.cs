@@ -10,7 +10,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc.ModelBinding;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
-using QuaraNo.Common.Extensions.Reflection;
 using QuaraNo.Cms.Serialization;
 using System.Reflection;
 

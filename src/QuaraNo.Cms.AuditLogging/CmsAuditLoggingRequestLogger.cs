@@ -2,8 +2,6 @@ using System;
 using System.Threading;
 using System.Linq.Expressions;
 using Microsoft.AspNetCore.Http;
-using QuaraNo.Common.Extensions;
-using QuaraNo.Cms.Exceptions;
 using QuaraNo.Cms.Entities;
 using QuaraNo.Orm.Entities;
 using QuaraNo.Orm;
