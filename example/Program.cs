@@ -33,6 +33,7 @@ builder.Services.AddScoped<CmsRequestLogger, CmsAuditLoggingRequestLogger>();
 builder.Services.AddControllers(options => options.ModelBinderProviders.Insert(0, new CmsAuditLoggingModelBinderProvider()));
 
 var app = builder.Build();
+// The listener subscribes to the broker once the application has started.
 app.Services.GetRequiredService<CmsAuditLoggingListener>();
 using (var scope = app.Services.CreateScope())
     scope.ServiceProvider.GetRequiredService<CmsRequestLogger>().CleanupLogs(new CmsRequestContext());
