@@ -182,7 +182,7 @@ namespace QuaraNo.Cms.Entities
         /// 
         /// IP-address from the origin of this request
         /// </summary>
-        [EntityFieldDescription(Name = "origin", FieldType = typeof(String), Length=64)]
+        [EntityFieldDescription(Name = "origin", FieldType = typeof(String), Length=Maxlength.Origin)]
         public static EntityField Origin { get; private set; }
         #endregion
         #region Uri
@@ -191,7 +191,7 @@ namespace QuaraNo.Cms.Entities
         /// 
         /// URI for the request
         /// </summary>
-        [EntityFieldDescription(Name = "uri", FieldType = typeof(String), Length=250)]
+        [EntityFieldDescription(Name = "uri", FieldType = typeof(String), Length=Maxlength.Uri)]
         public static EntityField Uri { get; private set; }
         #endregion
         #region Method
@@ -200,7 +200,7 @@ namespace QuaraNo.Cms.Entities
         /// 
         /// Type of method used for this request.&lt;br/&gt;This should be a valid HTTP-method (GET, POST, PUT, PATCH, DELETE, CONNECT, OPTIONS, TRACE), or a custom HTTP-method which is recognized by CMS.
         /// </summary>
-        [EntityFieldDescription(Name = "method", FieldType = typeof(String), Length=8)]
+        [EntityFieldDescription(Name = "method", FieldType = typeof(String), Length=Maxlength.Method)]
         public static EntityField Method { get; private set; }
         #endregion
         #region Payload
@@ -209,7 +209,7 @@ namespace QuaraNo.Cms.Entities
         /// 
         /// The payload of the request as a string
         /// </summary>
-        [EntityFieldDescription(Name = "payload", FieldType = typeof(String), Length=65536)]
+        [EntityFieldDescription(Name = "payload", FieldType = typeof(String), Length=Maxlength.Payload)]
         public static EntityField Payload { get; private set; }
         #endregion
         #region Invocation
@@ -283,7 +283,7 @@ namespace QuaraNo.Cms.Entities
             CmsAuditLogFieldIndex.Payload => CmsAuditLogFields.Payload,
             CmsAuditLogFieldIndex.Invocation => CmsAuditLogFields.Invocation,
             CmsAuditLogFieldIndex.StatusCode => CmsAuditLogFields.StatusCode,
-            _ => (iEntityField) null
+            _ => null
         };
     }
 }
