@@ -6,7 +6,7 @@ namespace QuaraNo.Cms.AuditLogging
         {
             get
             {
-                return "***REMOVED***";
+                return CmsAuditLoggingModelBinder.RemovedPlaceholder;
             }
             set
             {
