@@ -40,7 +40,7 @@ namespace QuaraNo.Cms.AuditLogging
                             System.TypeCode.Empty => null,
                             System.TypeCode.DBNull => null,
                             System.TypeCode.String => auditLog.Payload as string,
-                            _ => ConvertValue.To<string>(auditLog.Payload, System.Globalization.CultureInfo.InvariantCulture)
+                            _ => ConvertValue.To<string>(auditLog.Payload, CultureInfo.InvariantCulture)
                         },
                     Invocation=auditLog.Invocation,
                     StatusCode=auditLog.StatusCode,

@@ -23,8 +23,7 @@ namespace QuaraNo.Cms.AuditLogging
 
         public void CleanupLogs(CmsRequestContext requestContext)
         {
-            var datenow = DateTime.Now.Date;
-            var removeolderlogs = datenow.AddDays(-7);
+            var removeolderlogs = DateTime.Now.Date.AddDays(-7);
             using EntityHelper entityHelper = EntityHelper.Create();
             entityHelper.DeleteEntities<CmsAuditLogEntity>(CmsAuditLogFields.TimeStart < removeolderlogs);
         }
