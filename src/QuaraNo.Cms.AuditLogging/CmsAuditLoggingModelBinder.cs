@@ -28,11 +28,11 @@ namespace QuaraNo.Cms.AuditLogging
             Logger = logger;
         }
 
-        public virtual List<PropertyInfo> ValidatePasswordInModel(Type modelType)
+        public virtual List<PropertyInfo> GetPasswordProperties(Type modelType)
         {
-            return SanitizeLoggingTypes.GetOrAdd(modelType, z =>
+            return SanitizeLoggingTypes.GetOrAdd(modelType, type =>
             {
-                var properties = z.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.SetProperty)
+                var properties = type.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.SetProperty)
                 .Where(p => p.GetCustomAttributes().Any(a => a is DataTypeAttribute dataTypeAttribute && dataTypeAttribute.DataType == DataType.Password))
                 .ToList();
                 if (!properties.Any())
@@ -60,7 +60,7 @@ namespace QuaraNo.Cms.AuditLogging
                 var auditLog = bindingContext.HttpContext.RequestServices.GetService<AuditLog>();
                 auditLog.Payload = payload;
 
-                var properties = ValidatePasswordInModel(modelType);
+                var properties = GetPasswordProperties(modelType);
                 if (properties != null && properties.Any())
                 {
                     try
