@@ -1,4 +1,4 @@
-// The start: does the CMS host's part for the audit-logging module, and no more.
+// Example host: does the CMS host's part for the audit-logging module, and no more.
 using System;
 using System.IO;
 using Microsoft.AspNetCore.Builder;

@@ -62,7 +62,7 @@ namespace QuaraNo.Cms.AuditLogging.Tests
         [Fact]
         public async Task PasswordModelWithoutModelStoresPlaceholder()
         {
-            await App.CreateClient().PostAsync("/signin?empty", JobTests.Json(""));
+            await App.CreateClient().PostAsync("/signin?empty", AuditLoggingTests.Json(""));
 
             Assert.Equal(CmsAuditLoggingModelBinder.RemovedPlaceholder, App.Row("/signin?empty")["payload"]);
         }

@@ -13,11 +13,11 @@ using Xunit;
 namespace QuaraNo.Cms.AuditLogging.Tests
 {
     [Collection("app")]
-    public class JobTests
+    public class AuditLoggingTests
     {
         private readonly AuditLogApp App;
 
-        public JobTests(AuditLogApp app)
+        public AuditLoggingTests(AuditLogApp app)
         {
             App = app;
         }
